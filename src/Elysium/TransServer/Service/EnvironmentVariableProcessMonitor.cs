@@ -13,7 +13,7 @@ namespace Elysium.TransServer.Service
 
         private string _resultStdOut;
         private string[] _resultStdOutArray;
-        private string environmentVariableTool = AppDomain.CurrentDomain.BaseDirectory + @"..\k2dashboard\lib\EnvironmentVariableTool.exe";
+        private string environmentVariableTool = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"..\k2dashboard\lib\EnvironmentVariableTool.exe");
         private int balancerMemberStartPort;
         private int balancerMemberNum;
 
