@@ -1,5 +1,6 @@
 // Stand-in for WMI's System.Management, which Mono does not implement: answers
-// "SELECT * FROM Win32_Process WHERE ProcessId = N" with that process's command line from /proc.
+// "SELECT * FROM Win32_Process WHERE ProcessId = N" with that process's command line from /proc
+// (null for a zombie, which has none).
 using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -26,11 +27,14 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectCollection : List<ManagementObject>
+    public class ManagementObjectCollection : List<ManagementObject>, IDisposable
     {
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : ComponentModel.Component
     {
         public ObjectQuery Query { get; } = new ObjectQuery();
 
@@ -40,8 +44,8 @@ namespace System.Management
             string pid = Regex.Match(Query.QueryString, @"FROM Win32_Process WHERE ProcessId = (\d+)").Groups[1].Value;
             try
             {
-                string[] arguments = File.ReadAllText("/proc/" + pid + "/cmdline").TrimEnd('\0').Split('\0');
-                result.Add(new ManagementObject(string.Join(" ", arguments)));
+                string commandLine = File.ReadAllText("/proc/" + pid + "/cmdline").TrimEnd('\0');
+                result.Add(new ManagementObject(commandLine.Length == 0 ? null : commandLine.Replace('\0', ' ')));
             }
             catch (IOException)
             {

@@ -32,9 +32,8 @@ namespace Elysium.TransServer.Service
                 moc = searcher.Get();
                 foreach (ManagementObject mo in moc)
                 {
-                    // Throws if the process has no readable command line, since the property is
-                    // then null.
-                    if (Regex.IsMatch(mo["CommandLine"].ToString(), "ruby ElysiumTransServerService.rb start"))
+                    // A process with no readable command line has a null property, read as empty.
+                    if (Regex.IsMatch(Convert.ToString(mo["CommandLine"]), "ruby ElysiumTransServerService.rb start"))
                     {
                         // The array grows by one per match, so an empty array means no matching
                         // process.
@@ -42,7 +41,9 @@ namespace Elysium.TransServer.Service
                         pids[pids.Length - 1] = item.Id;
                     }
                 }
+                moc.Dispose();
             }
+            searcher.Dispose();
             return pids;
         }
 

@@ -37,6 +37,7 @@ namespace Elysium.TransServer.Service
             process.Start();
             // Each output line is expected to be tab separated, with the pid in the second column.
             _resultStdOut = process.StandardOutput.ReadToEnd();
+            process.Dispose();
             string[] delimiter = { "\r\n" };
             // Splitting keeps empty entries, so a trailing newline leaves an empty last line.
             _resultStdOutArray = _resultStdOut.Split(delimiter, StringSplitOptions.None);

@@ -14,6 +14,7 @@ namespace Elysium.TransServer.Service
 			{
 				Process process = Process.GetProcessById(pid);
 				process.Kill();
+				process.Dispose();
 			}
 			catch (System.ComponentModel.Win32Exception error)
 			{
