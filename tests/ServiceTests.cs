@@ -86,7 +86,7 @@ public class ServiceTests : System.IDisposable
     public void FindsOnlyTheStartScriptsRubyProcess()
     {
         Process script = Start("ruby", "ElysiumTransServerService.rb start");
-        // Its child stays a zombie, a ruby process with no command line; the label lets Dispose kill the parent.
+        // This ruby's child stays a zombie, a ruby process with no command line; the label lets Dispose kill the parent.
         Start("ruby", "-e \"spawn('ruby', '-e', '0'); sleep\"", "Zombie parent");
         Thread.Sleep(1000);
         Assert.Equal(new[] { script.Id }, ElysiumTransServerServiceRb.GetProcessIds());
