@@ -49,11 +49,7 @@ namespace Elysium.TransServer.Service
 
         public static bool Exists()
         {
-            int[] pids = GetProcessIds();
-            Boolean rtn = false;
-            if (pids.Length > 0)
-                rtn = true;
-            return rtn;
+            return GetProcessIds().Length > 0;
         }
     }
 }
